@@ -1,0 +1,40 @@
+using System.Collections;
+using System.Xml;
+using Woxalizer.Elements;
+
+namespace Woxalizer
+{
+    class WoxReader
+    {
+        private readonly Hashtable Map = new Hashtable();
+
+        internal object Read(XmlReader xmlReader)
+        {
+            if (IsEmpty(xmlReader))
+            {
+                return null;
+            }
+            if (IsReference(xmlReader))
+            {
+                return Map[xmlReader.GetAttribute("idref")];
+            }
+            
+            string id = xmlReader.GetAttribute("id");
+
+            var readerElement = ReaderElementBase.GetReaderElement(xmlReader, Map, Read);
+            var obj = readerElement.ReadElement(xmlReader, id);
+            return obj;
+        }
+
+        private static bool IsEmpty(XmlReader xob)
+        {
+            return !xob.HasAttributes && xob.IsEmptyElement;
+        }
+
+        private static bool IsReference(XmlReader xob)
+        {
+            var isReference = xob.GetAttribute("idref") != null;
+            return isReference;
+        }
+    }
+}

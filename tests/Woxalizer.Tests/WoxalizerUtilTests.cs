@@ -141,6 +141,17 @@ namespace Woxalizer.Tests
         }
 
         [Fact]
+        public void RepeatedValuesRoundTrip()
+        {
+            var list = new ArrayList { 7, "x", 7, "x", 'c', 'c', new Hashtable { { "x", 7 } } };
+
+            var loaded = (ArrayList) RoundTripFile(list);
+
+            Assert.Equal(new object[] { 7, "x", 7, "x", 'c', 'c' }, loaded.GetRange(0, 6).ToArray());
+            Assert.Equal(7, ((Hashtable) loaded[6])["x"]);
+        }
+
+        [Fact]
         public void UnknownTypeMakesLoadThrow()
         {
             var file = Path.GetTempFileName();

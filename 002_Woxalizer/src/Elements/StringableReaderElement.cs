@@ -29,12 +29,24 @@ namespace Woxalizer.Elements
         #region Methods
 
         /// <summary>
-        /// Read a stringable object (int, float, bool, etc.)
+        /// Read a stringable object (int, float, bool, etc.) and save it into map with its id
         /// </summary>
         /// <param name="reader">The XML reader</param>
         /// <param name="id">The id of the element</param>
         /// <returns>Returns the stringable object</returns>
         internal override Object ReadElement(XmlReader reader, Object id)
+        {
+            var value = ReadValue(reader);
+            Map.Add(id, value);
+            return value;
+        }
+
+        /// <summary>
+        /// Read a stringable object (int, float, bool, etc.)
+        /// </summary>
+        /// <param name="reader">The XML reader</param>
+        /// <returns>Returns the stringable object</returns>
+        private static Object ReadValue(XmlReader reader)
         {
             try
             {
@@ -67,7 +79,6 @@ namespace Woxalizer.Elements
                         }
                     }
 
-                    Map.Add(id, ctype);
                     return ctype;
                 }
 

@@ -36,6 +36,7 @@ namespace Woxalizer.Tests
     public class Arrays
     {
         public int[] Numbers;
+        public sbyte[] Raw;
         public char[] Letters;
         public bool[] Flags;
         public Type[] Kinds;
@@ -120,6 +121,7 @@ namespace Woxalizer.Tests
             var arrays = new Arrays
             {
                 Numbers = new[] { 3, -1, 0 },
+                Raw = new sbyte[] { -128, 0, 127 },
                 Letters = new[] { 'a', ' ', 'z' },
                 Flags = new[] { true, false },
                 Kinds = new[] { typeof(int), null, typeof(Node), typeof(string[]) },
@@ -131,6 +133,7 @@ namespace Woxalizer.Tests
             var loaded = (Arrays) RoundTripFile(arrays);
 
             Assert.Equal(arrays.Numbers, loaded.Numbers);
+            Assert.Equal(arrays.Raw, loaded.Raw);
             Assert.Equal(arrays.Letters, loaded.Letters);
             Assert.Equal(arrays.Flags, loaded.Flags);
             Assert.Equal(arrays.Kinds, loaded.Kinds);

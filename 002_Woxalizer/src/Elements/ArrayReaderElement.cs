@@ -65,7 +65,7 @@ namespace Woxalizer.Elements
                 object arrReturn;
 
                 if (type.Equals(typeof (sbyte)))
-                    arrReturn = array;
+                    arrReturn = ReadArray((sbyte[]) array, arrayElements, sbyte.Parse);
                 else if (type.Equals(typeof (short)))
                     arrReturn = ReadArray((short[]) array, arrayElements, short.Parse);
                 else if (type.Equals(typeof (int)))

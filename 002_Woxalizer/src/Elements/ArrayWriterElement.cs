@@ -15,7 +15,7 @@ namespace Woxalizer.Elements
                                                        {
                                                            "System.Int32[]",
                                                            "System.Boolean[]",
-                                                           "System.Byte[]",
+                                                           "System.SByte[]",
                                                            "System.Int16[]",
                                                            "System.Int64[]",
                                                            "System.Char[]",
@@ -54,14 +54,11 @@ namespace Woxalizer.Elements
             xmlWriter.WriteAttributeString("elementType", type);
             var length = array.GetLength(0);
 
-            if (!(array is sbyte[]))
-            {
-                xmlWriter.WriteAttributeString("length", string.Empty + length);
-                xmlWriter.WriteAttributeString("id", Map[array].ToString());
+            xmlWriter.WriteAttributeString("length", string.Empty + length);
+            xmlWriter.WriteAttributeString("id", Map[array].ToString());
 
-                xmlWriter.WriteString(ArrayString(array, length));
-                xmlWriter.WriteEndElement();
-            }
+            xmlWriter.WriteString(ArrayString(array, length));
+            xmlWriter.WriteEndElement();
         }
 
         private void WriteObjectArray(object ob, XmlWriter writer)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using System.Xml;
-using Woxalizer;
 using Xunit;
 
 namespace Woxalizer.Tests

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -30,6 +31,10 @@ namespace Woxalizer.Tests
             get { return _secret; }
             set { _secret = value; }
         }
+    }
+
+    public class Leaf : Node
+    {
     }
 
     public class Arrays
@@ -71,7 +76,7 @@ namespace Woxalizer.Tests
                 Text = "root", Number = -42, Small = 7, Big = 1L << 40, Tiny = -8, Ratio = 1.5f, Precise = 0.125,
                 Letter = 'é', Flag = true, Kind = typeof(Node), Secret = 99
             };
-            var child = new Node { Text = "child", Other = root };
+            var child = new Leaf { Text = "child", Other = root, Secret = 5 };
             root.Child = child;
             root.Other = child;
 
@@ -89,6 +94,7 @@ namespace Woxalizer.Tests
             Assert.Equal(typeof(Node), loaded.Kind);
             Assert.Equal(99, loaded.Secret);
             Assert.Equal("child", loaded.Child.Text);
+            Assert.Equal(5, loaded.Child.Secret);
             Assert.Same(loaded.Child, loaded.Other);
             Assert.Same(loaded, loaded.Child.Other);
             Assert.Null(loaded.Missing);
@@ -111,6 +117,36 @@ namespace Woxalizer.Tests
                 Assert.Equal("value", ((Hashtable) loaded[0])["key"]);
                 Assert.Equal(new[] { 1.5, -2.25 }, loaded[1]);
                 Assert.Equal("in list", ((Node) loaded[2]).Text);
+            }
+        }
+
+        [Fact]
+        public void FloatsSavedUnderACommaCultureLoadUnderAnother()
+        {
+            var comma = (CultureInfo) CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            var list = new ArrayList { new Node { Ratio = 1.5f, Precise = 0.1 + 0.2 }, 2.5, new[] { 0.25f, -1e-7f } };
+            var text = new StringBuilder();
+            var culture = CultureInfo.CurrentCulture;
+
+            using (var util = new WoxalizerUtil())
+            {
+                try
+                {
+                    CultureInfo.CurrentCulture = comma;
+                    util.Save(list, XmlWriter.Create(text));
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
+                var loaded = (ArrayList) util.Load(XmlReader.Create(new StringReader(text.ToString())));
+
+                Assert.Equal(1.5f, ((Node) loaded[0]).Ratio);
+                Assert.Equal(0.1 + 0.2, ((Node) loaded[0]).Precise);
+                Assert.Equal(2.5, loaded[1]);
+                Assert.Equal(new[] { 0.25f, -1e-7f }, loaded[2]);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -73,9 +74,9 @@ namespace Woxalizer.Elements
                 else if (type.Equals(typeof (long)))
                     arrReturn = ReadArray((long[]) array, arrayElements, long.Parse);
                 else if (type.Equals(typeof (float)))
-                    arrReturn = ReadArray((float[]) array, arrayElements, float.Parse);
+                    arrReturn = ReadArray((float[]) array, arrayElements, s => float.Parse(s, CultureInfo.InvariantCulture));
                 else if (type.Equals(typeof (double)))
-                    arrReturn = ReadArray((double[]) array, arrayElements, double.Parse);
+                    arrReturn = ReadArray((double[]) array, arrayElements, s => double.Parse(s, CultureInfo.InvariantCulture));
                 else if (type.Equals(typeof (char)))
                     arrReturn = ReadArray((char[]) array, arrayElements, ConversionUtils.GetCharacterValue);
                 else if (type.Equals(typeof (bool)))

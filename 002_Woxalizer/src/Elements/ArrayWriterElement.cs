@@ -125,7 +125,7 @@ namespace Woxalizer.Elements
                     var o = obArray.GetValue(i);
                     if (o != null)
                     {
-                        r = o.ToString();
+                        r = ConversionUtils.GetInvariantString(o);
                     }
                 }
                 sb.Append(r);

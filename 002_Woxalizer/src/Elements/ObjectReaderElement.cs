@@ -2,6 +2,7 @@ namespace Woxalizer.Elements
 {
     using System;
     using System.Collections;
+    using System.Globalization;
     using System.Linq;
     using System.Reflection;
     using System.Xml;
@@ -142,11 +143,11 @@ namespace Woxalizer.Elements
                             }
                             else if (strType.Equals("float"))
                             {
-                                readValue = Single.Parse(xobSubtree.GetAttribute("value"));
+                                readValue = Single.Parse(xobSubtree.GetAttribute("value"), CultureInfo.InvariantCulture);
                             }
                             else if (strType.Equals("double"))
                             {
-                                readValue = Double.Parse(xobSubtree.GetAttribute("value"));
+                                readValue = Double.Parse(xobSubtree.GetAttribute("value"), CultureInfo.InvariantCulture);
                             }
                             else if (strType.Equals("boolean"))
                             {
@@ -218,7 +219,7 @@ namespace Woxalizer.Elements
             {
                 var allFields =
                     typeObject.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                return allFields.FirstOrDefault(t => t.Name.Equals(name));
+                return allFields.FirstOrDefault(t => t.Name.Equals(name)) ?? GetField(typeObject.BaseType, name);
             }
             catch (Exception e)
             {

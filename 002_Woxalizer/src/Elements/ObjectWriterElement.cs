@@ -90,7 +90,7 @@ namespace Woxalizer.Elements
                     }
                     else if (attr != null)
                     {
-                        objectAttribute = attr.ToString();
+                        objectAttribute = ConversionUtils.GetInvariantString(attr);
                     }
                     parent.WriteAttributeString("value", objectAttribute);
                     parent.WriteEndElement();
@@ -113,13 +113,13 @@ namespace Woxalizer.Elements
             var fields = new ArrayList();
             while (c != null)
             {
-                var allPublicFields = c.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                var allPublicFields = c.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 foreach (var field in allPublicFields)
                 {
                     fields.Add(field);
                 }
 
-                break;
+                c = c.BaseType;
             }
 
             var fi = new FieldInfo[fields.Count];

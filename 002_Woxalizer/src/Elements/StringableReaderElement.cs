@@ -2,6 +2,7 @@ namespace Woxalizer.Elements
 {
     using System;
     using System.Collections;
+    using System.Globalization;
     using System.Reflection;
     using System.Xml;
 
@@ -124,13 +125,13 @@ namespace Woxalizer.Elements
                 if (singleObjectType.Equals(typeof(Single)))
                 {
                     // float
-                    return Single.Parse(objectValue);
+                    return Single.Parse(objectValue, CultureInfo.InvariantCulture);
                 }
 
                 if (singleObjectType.Equals(typeof(Double)))
                 {
                     // double
-                    return Double.Parse(objectValue);
+                    return Double.Parse(objectValue, CultureInfo.InvariantCulture);
                 }
 
                 if (singleObjectType.Equals(typeof(Boolean)))

@@ -41,7 +41,7 @@ namespace Woxalizer.Elements
             {
                 return _stringable.ToString().Equals("True") ? "true" : "false";
             }
-            return _stringable.ToString();
+            return ConversionUtils.GetInvariantString(_stringable);
         }
     }
 }

@@ -34,6 +34,16 @@ namespace Woxalizer.Utils
             return s;
         }
 
+        public static string GetInvariantString(object value)
+        {
+            if (value is float || value is double)
+            {
+                return ((IFormattable) value).ToString("R", CultureInfo.InvariantCulture);
+            }
+
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
         public static string FillWithZeros(string hexValue)
         {
             switch (hexValue.Length)

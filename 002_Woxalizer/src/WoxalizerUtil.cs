@@ -10,10 +10,11 @@ namespace Woxalizer
 
 		public void Save<T>(T ob, string filename) where T : class, new()
 		{
-			var writer = new XmlTextWriter(filename, null);
-			var w = new WoxWriter();
-			w.Write(ob, writer);
-			writer.Close();
+			using (var writer = new XmlTextWriter(filename, null))
+			{
+				var w = new WoxWriter();
+				w.Write(ob, writer);
+			}
 			Console.Out.WriteLine("Saved object to " + filename);
 		}
 
@@ -26,12 +27,14 @@ namespace Woxalizer
 
 		public object Load(string filename)
 		{
-			var iStream = new XmlTextReader(filename);
-			iStream.XmlResolver = null;
-			var wr = new WoxReader();
-			iStream.Read();
-			var ob = wr.Read(iStream);
-			iStream.Close();
+			object ob;
+			using (var iStream = new XmlTextReader(filename))
+			{
+				iStream.XmlResolver = null;
+				var wr = new WoxReader();
+				iStream.Read();
+				ob = wr.Read(iStream);
+			}
 			Console.Out.WriteLine("Load object from " + filename);
 			return ob;
 		}

@@ -13,6 +13,7 @@ namespace Woxalizer.Elements
         internal override object ReadElement(XmlReader reader, object id)
         {
             var map = new Hashtable();
+            Map.Add(id, map);
             var subtreeReader = reader.ReadSubtree();
             subtreeReader.Read();
             while (subtreeReader.Read())
@@ -27,7 +28,6 @@ namespace Woxalizer.Elements
                 }
             }
 
-            Map.Add(id, map);
             return map;
         }
     }

@@ -22,8 +22,7 @@ namespace Woxalizer
             string id = xmlReader.GetAttribute("id");
 
             var readerElement = ReaderElementBase.GetReaderElement(xmlReader, Map, Read);
-            var obj = readerElement.ReadElement(xmlReader, id);
-            return obj;
+            return readerElement.ReadElement(xmlReader, id);
         }
 
         private static bool IsEmpty(XmlReader xob)
@@ -33,8 +32,7 @@ namespace Woxalizer
 
         private static bool IsReference(XmlReader xob)
         {
-            var isReference = xob.GetAttribute("idref") != null;
-            return isReference;
+            return xob.GetAttribute("idref") != null;
         }
     }
 }

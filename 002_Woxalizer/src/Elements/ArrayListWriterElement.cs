@@ -45,9 +45,7 @@ namespace Woxalizer.Elements
             writer.WriteStartElement("object");
             writer.WriteAttributeString("type", "list");
 
-            object elements = _arrayList.ToArray();
-
-            WriteObjectArrayGeneric(_arrayList, elements, writer);
+            WriteObjectArrayGeneric(_arrayList, _arrayList.ToArray(), writer);
         }
 
         #endregion

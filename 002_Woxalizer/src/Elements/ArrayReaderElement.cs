@@ -98,9 +98,8 @@ namespace Woxalizer.Elements
 
         private static object ReadArray<T>(T[] array, IList<string> strings, Func<string, T> parseFunc)
         {
-            var j = 0;
             for (var i = 0; i < array.Length; i++)
-                array[j++] = parseFunc(strings[i]);
+                array[i] = parseFunc(strings[i]);
             return array;
         }
 

@@ -102,8 +102,7 @@ namespace Woxalizer.Elements
                     var o = obArray.GetValue(i);
                     if (o != null)
                     {
-                        var c = (char) obArray.GetValue(i);
-                        r = ConversionUtils.GetUnicodeValue(c);
+                        r = ConversionUtils.GetUnicodeValue((char) o);
                     }
                 }
                 else if (obArray is bool[])
@@ -111,7 +110,7 @@ namespace Woxalizer.Elements
                     var o = obArray.GetValue(i);
                     if (o != null)
                     {
-                        var b = (bool)obArray.GetValue(i);
+                        var b = (bool) o;
                         if (b.ToString().Equals("True"))
                             r = "true";
                         else if (b.ToString().Equals("False"))

@@ -77,8 +77,7 @@ namespace Woxalizer.Elements
         {
             try
             {
-                var type = (Type) MapWoxToCSharp[name];
-                return type != null;
+                return MapWoxToCSharp[name] != null;
 
             }
             catch (Exception e)

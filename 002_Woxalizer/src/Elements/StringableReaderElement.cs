@@ -86,8 +86,7 @@ namespace Woxalizer.Elements
                 if (singleObjectType.Equals(typeof(char)))
                 {
                     // if the object type is character, read it with another method
-                    char c = ConversionUtils.GetCharacterValue(reader.GetAttribute("value"));
-                    return c;
+                    return ConversionUtils.GetCharacterValue(reader.GetAttribute("value"));
                 }
 
                 // reading the object

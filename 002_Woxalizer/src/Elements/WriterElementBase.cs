@@ -35,8 +35,7 @@ namespace Woxalizer.Elements
 
         private static bool IsStringable(object o)
         {
-            var isStringble = o is SByte || o is Double || o is Single || o is Int32 || o is Int64 || o is Int16 || o is Boolean || o is Char || o is Type || o is String;
-            return isStringble;
+            return o is SByte || o is Double || o is Single || o is Int32 || o is Int64 || o is Int16 || o is Boolean || o is Char || o is Type || o is String;
         }
 
         internal static WriterElementBase GetWriterElement(object obj, Hashtable map, Action<object, XmlWriter> writeAction)

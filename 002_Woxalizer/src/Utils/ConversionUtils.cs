@@ -20,18 +20,14 @@ namespace Woxalizer.Utils
         {
             var sub = unicodeValue.Substring(2, 4);
 
-            var number = HexToInt(sub);
-
-            return (char)number;
+            return (char)HexToInt(sub);
         }
 
 
         public static string GetUnicodeValue(char character)
         {
-            int num = character;
-            var hex = IntToHex(num);
-            var s = "\\u" + FillWithZeros(hex);
-            return s;
+            var hex = IntToHex(character);
+            return "\\u" + FillWithZeros(hex);
         }
 
         public static string GetInvariantString(object value)

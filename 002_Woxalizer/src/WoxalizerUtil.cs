@@ -12,28 +12,28 @@ namespace Woxalizer
 		{
 			using (var writer = new XmlTextWriter(filename, null))
 			{
-				var w = new WoxWriter();
-				w.Write(ob, writer);
+				var woxWriter = new WoxWriter();
+				woxWriter.Write(ob, writer);
 			}
 			Console.Out.WriteLine("Saved object to " + filename);
 		}
 
 		public void Save<T>(T ob, XmlWriter writer) where T : class, new()
 		{
-			var w = new WoxWriter();
-			w.Write(ob, writer);
+			var woxWriter = new WoxWriter();
+			woxWriter.Write(ob, writer);
 			writer.Close();
 		}
 
 		public object Load(string filename)
 		{
 			object ob;
-			using (var iStream = new XmlTextReader(filename))
+			using (var xmlReader = new XmlTextReader(filename))
 			{
-				iStream.XmlResolver = null;
-				var wr = new WoxReader();
-				iStream.Read();
-				ob = wr.Read(iStream);
+				xmlReader.XmlResolver = null;
+				var woxReader = new WoxReader();
+				xmlReader.Read();
+				ob = woxReader.Read(xmlReader);
 			}
 			Console.Out.WriteLine("Load object from " + filename);
 			return ob;
@@ -41,10 +41,10 @@ namespace Woxalizer
 
 		public object Load(XmlReader xmlReader)
 		{
-			var wr = new WoxReader();
+			var woxReader = new WoxReader();
 			xmlReader.Read();
             xmlReader.Read();
-			var ob = wr.Read(xmlReader);
+			var ob = woxReader.Read(xmlReader);
 			xmlReader.Close();
 			return ob;
 		}

@@ -27,13 +27,13 @@ namespace Woxalizer.Elements
             writer.WriteEndElement();
         }
 
-        private void WriteMapEntry(DictionaryEntry entry, XmlWriter el)
+        private void WriteMapEntry(DictionaryEntry entry, XmlWriter writer)
         {
-            el.WriteStartElement("object");
-            el.WriteAttributeString("type", "entry");
-            WriteAction.Invoke(entry.Key, el);
-            WriteAction.Invoke(entry.Value, el);
-            el.WriteEndElement();
+            writer.WriteStartElement("object");
+            writer.WriteAttributeString("type", "entry");
+            WriteAction.Invoke(entry.Key, writer);
+            WriteAction.Invoke(entry.Value, writer);
+            writer.WriteEndElement();
         }
     }
 }

@@ -113,8 +113,8 @@ namespace Woxalizer.Elements
             var fields = new ArrayList();
             while (c != null)
             {
-                var allPublicFields = c.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                foreach (var field in allPublicFields)
+                var declaredFields = c.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                foreach (var field in declaredFields)
                 {
                     fields.Add(field);
                 }
